@@ -34,7 +34,7 @@ public class Crypt
         RijndaelManaged rijn = new RijndaelManaged();
         rijn.BlockSize = 128;
         rijn.KeySize = 128;
-        rijn.Padding = PaddingMode.Zeros;
+        rijn.Padding = PaddingMode.PKCS7;
         rijn.Mode = CipherMode.CBC;
         rijn.Key = Encoding.UTF8.GetBytes(AesKey);
         rijn.IV = Encoding.UTF8.GetBytes(AesIV);
@@ -42,11 +42,9 @@ public class Crypt
         ICryptoTransform decrypter = rijn.CreateDecryptor();
 
         byte[] src = Convert.FromBase64String(cryptText);
-        byte[] target = new byte[src.Length];
 
         MemoryStream memoryStream = new MemoryStream(src);
         CryptoStream cryptoStream = new CryptoStream(memoryStream, decrypter, CryptoStreamMode.Read);
-        cryptoStream.Read(target, 0, target.Length);
-        return Encoding.UTF8.GetString(target);
+        return new StreamReader(cryptoStream, Encoding.UTF8).ReadToEnd();
     }
 }
