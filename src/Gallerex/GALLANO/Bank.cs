@@ -183,9 +183,9 @@ namespace Gallerex.GALLANO
                 return;
             }
 
-            string groupIDsStrnig = String.Join(",", groupIDs.ToArray());
+            string groupIDsString = String.Join(",", groupIDs.ToArray());
 
-            string url = string.Format("{0}/currency/apps/{1}/currency_product_group/{2}", ENV.getBaseURL(), Settings.AppID, groupIDsStrnig);
+            string url = string.Format("{0}/currency/apps/{1}/currency_product_group/{2}", ENV.getBaseURL(), Settings.AppID, groupIDsString);
             Logger.Log(url);
 
             NetworkClient request = new NetworkClient(gallerexEventManager, url);
