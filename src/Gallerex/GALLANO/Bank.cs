@@ -60,20 +60,10 @@ namespace Gallerex.GALLANO
         /// <param name="failed">콜백함수 - 실패. ErrorCode.숫자 반환</param>
         public static void getProductIDs(Action<List<Product>> success, Action<long> failed)
         {
-            List<Product> products = new List<Product>();
-
-            List<Product> defaultProducts = new List<Product>();
-            List<Product> termProducts = new List<Product>();
-
-            getDefaultProducts((List<Product> resDef) =>
+            getDefaultProducts((List<Product> products) =>
             {
-                defaultProducts = resDef;
-
-                getTermProducts((List<Product> resTerm) =>
+                getTermProducts((List<Product> termProducts) =>
                 {
-                    termProducts = resTerm;
-
-                    products = defaultProducts;
                     products.AddRange(termProducts);
                     success(products);
                 }, (long errorCode) =>
@@ -178,8 +168,7 @@ namespace Gallerex.GALLANO
         {
             if (groupIDs.Count == 0)
             {
-                List<ProductGroup> ls = new List<ProductGroup>();
-                success(ls);
+                success(new List<ProductGroup>());
                 return;
             }
 
