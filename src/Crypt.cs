@@ -30,7 +30,7 @@ public class Crypt
 
     public static String Decrypt(string cryptText)
     {
-        //Warring!! This method is only for debugging.
+        //Warning!! This method is only for debugging.
         RijndaelManaged rijn = new RijndaelManaged();
         rijn.BlockSize = 128;
         rijn.KeySize = 128;
